@@ -98,7 +98,7 @@ namespace UserAccount
                     bool isAutoLogon = false;
                     bool isConnect = false;
                     // Fields missing from a record keep these defaults. A record without
-                    // "%Account" is stored under a null key.
+                    // "%Account" has a null name, which the mapping refuses, and the load ends there.
                     ConnectType connectType = ConnectType.AURELIA;
                     // Unknown tag lines are skipped. A known tag always takes the very next line
                     // as its value, so a missing value line shifts every field after it.
@@ -153,10 +153,10 @@ namespace UserAccount
                     // A name already in the file or already in memory makes Dictionary.Add throw.
                     // The catch then drops that record and the rest of the file, and the reader is
                     // not closed.
-                    m_userName.Add(account);
                     UserConnectConfig userCon =
                         new UserConnectConfig(password, iconPath, isRemeberPassword, isAutoLogon, isConnect, connectType);
                     m_userMapping.Add(account, userCon);
+                    m_userName.Add(account);
                 }
                 file.Close();
             }
@@ -233,10 +233,10 @@ namespace UserAccount
                             }
                         }
                     }
-                    m_userName.Add(account);
                     UserConnectConfig userCon =
                         new UserConnectConfig(password, iconPath, isRemeberPassword, isAutoLogon, isConnect, connectType);
                     m_userMapping.Add(account, userCon);
+                    m_userName.Add(account);
                 }
                 file.Close();
 
