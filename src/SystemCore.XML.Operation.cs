@@ -20,11 +20,11 @@ namespace SystemCore.XML.Operation
             using (Aes aes = Aes.Create())
             {
                 aes.Key = m_key;
-                byte[] plain = Encoding.UTF8.GetBytes(plainText ?? "");
-                byte[] cipher = aes.EncryptCbc(plain, aes.IV);
-                byte[] line = new byte[aes.IV.Length + cipher.Length];
-                aes.IV.CopyTo(line, 0);
-                cipher.CopyTo(line, aes.IV.Length);
+                byte[] iv = aes.IV;
+                byte[] cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes(plainText ?? ""), iv);
+                byte[] line = new byte[iv.Length + cipher.Length];
+                iv.CopyTo(line, 0);
+                cipher.CopyTo(line, iv.Length);
                 return Convert.ToBase64String(line);
             }
         }
