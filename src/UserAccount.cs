@@ -86,7 +86,7 @@ namespace UserAccount
             try
             {
                 String line;
-                StreamReader file = new StreamReader("./info.ini");
+                using StreamReader file = new StreamReader("./info.ini");
                 // Each outer read takes the record's opening line (written as "%Begin") and does
                 // not check it. Field lines then follow until "%End" or the end of the file.
                 while ((line = file.ReadLine()) != null)
@@ -152,7 +152,7 @@ namespace UserAccount
                     }
                     // A name already in the file or already in memory makes Dictionary.Add throw.
                     // The catch then drops that record and the rest of the file, and the reader is
-                    // not closed.
+                    // closed on the way out.
                     UserConnectConfig userCon =
                         new UserConnectConfig(password, iconPath, isRemeberPassword, isAutoLogon, isConnect, connectType);
                     m_userMapping.Add(account, userCon);
@@ -180,7 +180,7 @@ namespace UserAccount
                 String line;
                 // This is a path relative to the current working directory, the same file that
                 // DcSaveSettings writes.
-                StreamReader file = new StreamReader("info.ini");
+                using StreamReader file = new StreamReader("info.ini");
                 while ((line = file.ReadLine()) != null)
                 {
                     string password = null;
@@ -282,7 +282,7 @@ namespace UserAccount
         /// </summary>
         public void DcSaveSettings()
         {
-            StreamWriter file = new StreamWriter("info.ini");
+            using StreamWriter file = new StreamWriter("info.ini");
             foreach (String account in m_userName)
             {
                 file.WriteLine("%Begin");
@@ -315,7 +315,7 @@ namespace UserAccount
 
         public void test()
         {
-            StreamWriter file = new StreamWriter("aa.ini");
+            using StreamWriter file = new StreamWriter("aa.ini");
         }
 
         /// <summary>
