@@ -337,15 +337,15 @@ namespace UserAccount
                 Console.WriteLine("ConnectType: " + account.m_userMapping[userSetting.Key].ConnectType);
                 Console.WriteLine();
             }
-            foreach (KeyValuePair<String, UserConnectConfig> userdfie in account.Usermapping)
+            foreach (KeyValuePair<String, UserConnectConfig> userSetting in account.Usermapping)
             {
-                Console.WriteLine("name: " + userdfie.Key);
-                Console.WriteLine("password: " + account.m_userMapping[userdfie.Key].Password);
-                Console.WriteLine("IconPath: " + account.m_userMapping[userdfie.Key].IconPath);
-                Console.WriteLine("IsAutoLogon: " + account.m_userMapping[userdfie.Key].IsAutoLogon);
-                Console.WriteLine("IsConnect: " + account.m_userMapping[userdfie.Key].IsConnect);
-                Console.WriteLine("IsRemeberPassword: " + account.m_userMapping[userdfie.Key].IsRemeberPassword);
-                Console.WriteLine("ConnectType: " + account.m_userMapping[userdfie.Key].ConnectType);
+                Console.WriteLine("name: " + userSetting.Key);
+                Console.WriteLine("password: " + account.m_userMapping[userSetting.Key].Password);
+                Console.WriteLine("IconPath: " + account.m_userMapping[userSetting.Key].IconPath);
+                Console.WriteLine("IsAutoLogon: " + account.m_userMapping[userSetting.Key].IsAutoLogon);
+                Console.WriteLine("IsConnect: " + account.m_userMapping[userSetting.Key].IsConnect);
+                Console.WriteLine("IsRemeberPassword: " + account.m_userMapping[userSetting.Key].IsRemeberPassword);
+                Console.WriteLine("ConnectType: " + account.m_userMapping[userSetting.Key].ConnectType);
                 Console.WriteLine();
             }
             account.DcSaveSettings();
